@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEditor;
+using System.IO;
+using System.Xml;
+using UnityEngine;
+
+#if UNITY_EDITOR
+         
+public class ApplicationNameXMLParser
+{
+	// set Default path
+	public const string stringsPath = "Plugins/Android/res/values{0}/strings.xml";
+
+	public ApplicationNameXMLParser()
+	{	
+	}
+
+	public static string GetNameToField(SystemLanguage lang)
+	{  
+		XmlNode node = GetApp_nameNode(lang);
+		if (node != null) 
+		{
+			return node.InnerText;
+		}
+		return string.Empty;
+	}
+
+	public static void SetNameToXml(SystemLanguage lang ,string NameValue)
+	{
+		XmlNode node = GetApp_nameNode(lang);
+		if (node != null) 
+		{
+			node.InnerText = NameValue;
+			node.OwnerDocument.Save(GetPathOnAplicationNAmeXML(lang));
+		}
+	}
+
+	public static string GetPathOnAplicationNAmeXML(SystemLanguage lang)
+	{
+		string currentLang= string.Empty;
+		if(lang != SystemLanguage.English)
+		currentLang = "-"+lang.ToString ().Substring (0, 2).ToLower ();
+
+		string path = string.Format (stringsPath, currentLang);
+		path = System.IO.Path.Combine (Application.dataPath, path);		
+    
+		Directory.CreateDirectory (Path.GetDirectoryName (path));
+
+		if(!File.Exists (path))
+		{
+			Debug.LogError("File NotFound");	
+					
+			return null;
+		}	
+    	return path;
+	}
+
+	public static XmlDocument GetApplicationNameOnXml(SystemLanguage lang )
+	{
+      string path = GetPathOnAplicationNAmeXML(lang);
+      XmlDocument doc = new XmlDocument();
+      doc.XmlResolver = null;
+      doc.Load(path);
+      return doc;
+	}
+
+	/// <summary>
+	/// Получение  файла Appname по строчкам 
+	/// </summary>
+	/// <param name="lang">Language of the strings file</param>
+	/// <returns>node contatins text app_name</returns>
+	public static XmlNode GetApp_nameNode(SystemLanguage lang )
+	{
+		XmlDocument doc = GetApplicationNameOnXml (lang);
+			
+		XmlElement root = doc.DocumentElement;     
+		
+		XmlNodeList resourceBlock = root.GetElementsByTagName ("string");
+		XmlNode node = FindNodeWithPairAtributeNameValue (resourceBlock, "name", "app_name");
+		return node;
+	}	  
+
+	public static XmlNode FindNodeWithPairAtributeNameValue(XmlNodeList NodeCollection, string AttributeName, string AttributesValue)
+	{
+		foreach (XmlNode node in NodeCollection) 
+		{
+			if(node.Attributes.Count == 0)
+			   return null;
+
+			IEnumerable<XmlAttribute> xmlAtributs = node.Attributes.Cast<XmlAttribute>();
+
+			if (xmlAtributs.FirstOrDefault (a => a.Name == AttributeName && a.Value == AttributesValue) != null) 
+			{
+				return node;				
+			}			
+		}  
+		return null;
+	}
+}
+
+#endif

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Dordevel;
+using Dordevel.Purchasing;
+
+public class BuyHintsPopup : MonoBehaviour
+{
+    [SerializeField] private GameScreenController gameController;
+
+    [SerializeField] private Text Hints10;
+    [SerializeField] private Text Hints20;
+    [SerializeField] private Text Hints30;
+    [SerializeField] private Text HintsInfinity;
+
+    private int countHints;
+    private ParkInfo parkInfo;
+
+    public void Init(ParkInfo parkInfo)
+    {
+        this.parkInfo = parkInfo;
+        var allProducts = Purchaser.Instance.GetPurchasesInfo().ToList();
+
+        IntiPrice(allProducts, Hints10, "hints10");
+        IntiPrice(allProducts, Hints20, "hints20");
+        IntiPrice(allProducts, Hints30, "hints30");
+        IntiPrice(allProducts, HintsInfinity, "hintsinfinity");
+
+    }
+
+    private static void IntiPrice(List<PurchaseInfo> purchases, Text text, string productID)
+    {
+    }
+
+    public void BuyHints(int countHints)
+    {
+        this.countHints = countHints;
+        Debug.LogFormat("this.countHints = {0}", this.countHints);
+        try
+        {
+            Dictionary<int, Action> dictionary = new Dictionary<int, Action>();
+            dictionary.Add(10, () =>
+            {
+                BuyHintsProduct("hints10");
+            });
+            dictionary.Add(20, () =>
+            {
+                BuyHintsProduct("hints20");
+            });
+            dictionary.Add(30, () =>
+            {
+                BuyHintsProduct("hints30");
+            });
+            dictionary.Add(-1, () =>
+            {
+                BuyHintsProduct("hintsinfinity");
+            });
+
+            var byAction = dictionary[countHints];
+            Debug.LogFormat("byAction = {0}", byAction);
+            byAction.Invoke();
+        } catch (Exception e)
+        {
+            Debug.LogError("Непраильно указаны значения на входе BuyHintsPopup.BuyHints\n смотри скрипт BuyHintsPopup", this);
+        }
+    }
+
+    private void BuyHintsProduct(string prodictID) {
+        Debug.LogFormat("prodictID = {0}", prodictID);
+
+        Purchaser.Instance.BuyProductWithId(prodictID);
+        OnHintsByued();
+    }
+
+    private void OnHintsByued()
+    {
+        if (countHints != -1)
+        {
+            PlayerData.HintsCount += countHints;
+            GameAnalytics.Log("button_hints", "id", parkInfo.name, "number", countHints);
+        }
+        else
+        {
+            PlayerData.HintsCount = -1;
+            GameAnalytics.Log("button_hints", "id", parkInfo.name, "number", "infinitely");
+        }
+
+        gameController.ResetHintsButtons();
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.Scripting;
+
+/// <summary>
+/// Deactivates its own GameObject on any click that reaches it.
+/// </summary>
+public class HideOnClick : MonoBehaviour , IPointerClickHandler
+{
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        this.gameObject.SetActive(false);
+    }
+}
