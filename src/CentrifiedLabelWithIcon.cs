@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Lays out a label and an icon side by side in one row, aligning the pair by the combined width.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml.Serialization;
 using System;
 using Dordevel;
-using Dordevel.Localization;
 
 public class GameSaverController : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Deactivates its own GameObject on any click that reaches it.

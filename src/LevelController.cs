@@ -51,7 +51,7 @@ public class LevelController : MonoBehaviour
         if (gsc == null)
         {
             gsc =  GameObject.Instantiate(Resources.Load<GameObject>("Screens/GameScreen")).GetComponent<GameScreenController>();
-            gsc.Show(DummyLevelInfo);
+            gsc.Show(new object[] { DummyLevelInfo });
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Scripts.Model;
 using UnityEngine;
 using Dordevel;
 using Random = UnityEngine.Random;

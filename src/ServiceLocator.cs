@@ -1,6 +1,5 @@
 using UnityEngine;
 using Dordevel;
-using Scripts.Model ;
 
 /// <summary>
 /// One persistent instance for the whole game; the controllers it hands out are found in the scene

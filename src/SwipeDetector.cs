@@ -1,5 +1,4 @@
 using Lean.Touch;
-using Model;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -9,7 +9,7 @@ public class TrolleyCameraController : MonoBehaviour {
     {
         get
         {
-            return _camera ?? (_camera = GetComponentInChildren<Camera>());
+            return _camera ?? (_camera = GetComponentInChildren<Camera>(true));
         }
     }
 
