@@ -88,9 +88,6 @@ public class SidePanelController : CachedMonoBehavoiur
             
         }
         
-        // This runs after both branches, so the timer ends up hidden even when the doubler is
-        // active.
-        doublerTimer.Hide();
         // The tip is shown with a 2 s delay only while the trigger check returns 0 and income is
         // above 1 coin/s.
         if (coinsPerSecond > 1 && PlayerData.CheckTrigger("levelsCoinsTipShown", 1) == 0)
@@ -127,6 +124,7 @@ public class SidePanelController : CachedMonoBehavoiur
     {
         gmTerminator.gm.gmst_getGameObjectScript(gameObject);
         Debug.Log("===ShowVideoAdForDoubler=====ShowVideoAdForDoubler");
+        DordevelLocator.getPlugin().ShowRewardedVideoAd(jl);
     }
 
     /// <summary>
