@@ -170,7 +170,9 @@ public class Assets
         var controller = card.AddComponent<LevelInfoItemViewController>();
         card.AddComponent<Button>().onClick.AddListener(controller.OnClick);
         Build.Set(controller, "TitleLabel", Build.Text("Number", card.transform));
-        Build.Set(controller, "PlusIcon", Build.Image("Plus", card.transform).gameObject);
+        var plus = Build.Image("Plus", card.transform);
+        plus.sprite = Sprite("Plus");
+        Build.Set(controller, "PlusIcon", plus.gameObject);
         var stars = Build.Ui("Stars", card.transform).transform;
         controller.Stars = new[]
         {

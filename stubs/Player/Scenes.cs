@@ -152,6 +152,7 @@ public static class Scenes
         Services(assets);
         var level = Build.Obj("Level").AddComponent<LevelController>();
         level.DummyLevelInfo = assets.Parks[0].Levels[0];
+        Build.Set(level, "levelInfo", level.DummyLevelInfo);
         level.StartNode = Station("StartStation", null);
         var endStation = Build.Obj("EndStation");
         level.EndNode = Station("Track", endStation.transform);

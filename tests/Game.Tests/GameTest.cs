@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Dordevel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,6 +30,17 @@ public abstract class GameTest : IDisposable
         Engine.Reset(saves);
         PlayerData.Init();
         Game.Setup();
+    }
+
+    /// <summary>
+    /// Saved progress, as if the level had been completed with that many stars.
+    /// </summary>
+    protected static void Complete(string level, int stars)
+    {
+        var info = Game.Assets.Parks.SelectMany(park => park.Levels).Single(l => l.name == level).GetSaveInfo();
+        info.IsCompleted = true;
+        info.StarsCount = stars;
+        PlayerData.Save();
     }
 
     protected void Start(string scene = "Menu")
