@@ -94,8 +94,8 @@ public class Timer : MonoBehaviour
             // time stepSize more seconds pass; with a step of 0 it fires every frame.
             currTime -= deltaTime;
             // Example: with stepSize 1 the first frame fires, currTime resets to 1, and it fires
-            // again about one second later, once currTime drops below 1.
-            if (currTime < _updateStep)
+            // again about one second later, once currTime drops below 0.
+            if (currTime < 0)
             {
                 if (_onUpdate != null) _onUpdate(TimeLeft);
                 currTime = _updateStep;
