@@ -6,7 +6,7 @@ namespace Dordevel
     [Serializable]
     public class SFloat
     {
-        private float value;
+        private double value;
         private int offset;
 
         public SFloat(float value = 0)
@@ -18,14 +18,14 @@ namespace Dordevel
         {
             get
             {
-                return value + offset;
+                return (float)(value + offset);
             }
             set
             {
                 // A fresh offset is drawn on every write, so the stored field changes even when
                 // the same number is written again; the integer Range excludes its upper bound.
                 offset = UnityEngine.Random.Range(-123456, 123456);
-                this.value = value - offset;
+                this.value = (double)value - offset;
             }
         }
 
