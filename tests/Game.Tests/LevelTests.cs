@@ -52,6 +52,7 @@ public class LevelTests : GameTest
         Do("tap " + UI + "Play", "wait 3");
 
         Assert.StartsWith("过关啦！", TextAt(Message));
+        Assert.Contains("Canvas/GameScreen/Message/Stars/Star3: [Star]", Shown());
         Assert.Equal(3, Saved("Level1_1").StarsCount);
         Assert.True(Saved("Level1_1").IsCompleted);
         Assert.Equal(new[] { "straight", "straight", "straight" }, Saved("Level1_1").Nodes);
@@ -281,7 +282,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void StarsSpinAndAreCollectedOnce()
+    public void StarsSpinAndFireworksFadeIn()
     {
         OpenLevel(1);
         var star = Object.FindObjectsOfType<StarController>().First();
@@ -293,5 +294,12 @@ public class LevelTests : GameTest
         Assert.True(star.Particles.gameObject.activeSelf);
         Do("wait 0.6");
         Assert.True(star == null);
+
+        var fireworks = Object.FindObjectsOfType<View.FireworksUI>(true).Single();
+        fireworks.Show();
+        Do("wait 1");
+        Assert.InRange(Find("Canvas/GameScreen/Fireworks/Back").GetComponent<Image>().color.a, 0.3f, 0.4f);
+        Do("wait 1");
+        Assert.Equal(0.7f, Find("Canvas/GameScreen/Fireworks/Back").GetComponent<Image>().color.a, 2);
     }
 }
