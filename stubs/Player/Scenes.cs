@@ -170,6 +170,7 @@ public static class Scenes
         rock.AddComponent<MeshRenderer>().material = Assets.Material("Rock");
         rock.AddComponent<Rigidbody>().isKinematic = true;
 
+        Build.Obj("LeanTouch").AddComponent<Lean.Touch.LeanTouch>();
         var canvas = Build.Canvas("Canvas");
         GameScreen(canvas, assets, false);
         var pause = SettingsPopup<PausePopupController>("PausePopup", canvas, "暂停");
