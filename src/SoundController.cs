@@ -32,13 +32,7 @@ public static class SoundController
         AudioSource source = Sources.Get(name);
         if (source == null)
         {
-            var clip = Resources.Load<AudioClip>("Sounds/" + name);
-            if (clip == null)
-            {
-                Debug.LogWarning("SoundController: no sound " + name);
-                return;
-            }
-            source = Sources.Add(name, clip);
+            source = Sources.Add(name, Resources.Load<AudioClip>("Sounds/" + name));
         }
 
         if (loop && source.loop && source.isPlaying)
