@@ -234,16 +234,16 @@ public class Assets
 
     private ParkInfo[] BuildParks()
     {
-        var level1 = Level("Level1_1", 100, Way("straight", "straight", "straight"), new Vector3(0, 0, 16),
+        var level1 = Level("Level1_1", 100, new[] { "straight", "straight", "straight" }, new Vector3(0, 0, 16),
             new Vector3(0, 0.5f, 6), new Vector3(0, 0.5f, 9), new Vector3(0, 0.5f, 12));
         level1.isFirstLevel = true;
         level1.ShowTutor = true;
-        var level2 = Level("Level1_2", 100, Way("straight", "right", "straight", "left"), new Vector3(12, 0, 16),
+        var level2 = Level("Level1_2", 100, new[] { "straight", "right", "straight", "left" }, new Vector3(12, 0, 16),
             new Vector3(0, 0.5f, 6), new Vector3(6, 0.5f, 12), new Vector3(10.8f, 0.5f, 13.2f));
         level2.ShowCameraTutor = true;
         level2.DependsOnLevel = level1;
         level1.NextLevel = level2;
-        var portLevel = Level("Level2_1", 200, Way("right", "left", "straight"), new Vector3(8, 0, 16),
+        var portLevel = Level("Level2_1", 200, new[] { "right", "left", "straight" }, new Vector3(8, 0, 16),
             new Vector3(1.2f, 0.5f, 6.8f), new Vector3(8, 0.5f, 14));
 
         var template = Level("OasisPark_Template", 0, new string[0], Vector3.zero);
@@ -265,11 +265,6 @@ public class Assets
         oasisPark.IsEditorPark = true;
         oasisPark.LevelCreatedTitle = "OasisPark_";
         return new[] { wonderland, portNight, oasis, oasisPark };
-    }
-
-    private static string[] Way(params string[] pieces)
-    {
-        return pieces;
     }
 
     private LevelInfo Level(string name, float coinsPerSeconds, string[] correctWay, Vector3 endPosition, params Vector3[] stars)

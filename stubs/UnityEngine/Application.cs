@@ -116,7 +116,8 @@ public static class Input
 
     public static Touch GetTouch(int index) => new Touch { fingerId = index, position = Engine.touches[index] };
 
-    public static Vector2 mouseScrollDelta => new Vector2(0f, Engine.scroll);
+    // No mouse wheel here: it never turns.
+    public static Vector2 mouseScrollDelta => Vector2.zero;
 }
 
 public enum SystemLanguage

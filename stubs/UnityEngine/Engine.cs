@@ -41,8 +41,6 @@ public static class Engine
     internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
     static Vector2[] nextTouches = new Vector2[0];
     internal static Vector2[] touches = new Vector2[0];
-    static float nextScroll;
-    internal static float scroll;
 
     static Engine()
     {
@@ -67,8 +65,6 @@ public static class Engine
         keys.UnionWith(nextKeys);
         nextKeys.Clear();
         touches = nextTouches;
-        scroll = nextScroll;
-        nextScroll = 0f;
 
         RunStarts();
         SendToEnabled("Update", true);
@@ -81,7 +77,6 @@ public static class Engine
         }
         RunDestroys();
         keys.Clear();
-        scroll = 0f;
     }
 
     public static void Run(float seconds)
@@ -115,8 +110,6 @@ public static class Engine
     public static void PressKey(KeyCode key) => nextKeys.Add(key);
 
     public static void SetTouches(params Vector2[] positions) => nextTouches = (Vector2[])positions.Clone();
-
-    public static void SetScroll(float delta) => nextScroll = delta;
 
     // As Unity's event system: the handlers of the target, else of its nearest ancestor that has one.
     public static void Click(GameObject target, Vector2 position)
@@ -194,7 +187,6 @@ public static class Engine
         nextKeys.Clear();
         keys.Clear();
         nextTouches = touches = new Vector2[0];
-        nextScroll = scroll = 0f;
         time = unscaledTime = 0.0;
         deltaTime = unscaledDeltaTime = 0f;
         frameCount = 0;
