@@ -42,11 +42,12 @@ public class Timer : MonoBehaviour
                 // The first timer created is not put under this parent; only timers made later
                 // are.
                 _timerParent = new GameObject("TimerParent");
+                DontDestroyOnLoad(_timerParent);
             }
             else
             {
                 // DontDestroyOnLoad applies only to root objects, so a timer moved under this
-                // parent that was never marked persistent is not kept by that call.
+                // parent is kept because the parent itself is marked persistent.
                 timerToPlay.transform.parent = _timerParent.transform;
             }
         }

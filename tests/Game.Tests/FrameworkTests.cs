@@ -204,6 +204,19 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void TimersKeepRunningAcrossASceneLoad()
+    {
+        int ended = 0;
+        Start("ExampleScene");
+        Timer.StartTimer(1f, () => ended++);
+        Timer.StartTimer(1f, () => ended++);
+        SceneManager.LoadScene("ExampleScene2");
+        Do("wait 1.5");
+
+        Assert.Equal(2, ended);
+    }
+
+    [Fact]
     public void TimerOfZeroSecondsEndsAtOnce()
     {
         bool ended = false;
