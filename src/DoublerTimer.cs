@@ -43,6 +43,8 @@ public class DoublerTimer : MonoBehaviour
 		if (hasVideo)
 		{
 			this.gameObject.SetActive(true);
+			// A pulse left from an earlier call is finished first, so only one runs.
+			this.animaSeq.Kill(true);
 			this.animaSeq = DOTween.Sequence();
 			this.animaSeq.Append(this.transform.DOScale(Vector3.one * 1.1f, 0.2f).SetDelay(1));
 			this.animaSeq.Append(this.transform.DOScale(Vector3.one, 1f));

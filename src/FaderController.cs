@@ -59,6 +59,7 @@ public class FaderController : MonoBehaviour
 			lerpValue += Time.deltaTime / duration;
 			yield return null;
 		}
+		GetImage().color = to;
 
 		// The image is deactivated only after a fade to clear, so it stops blocking input.
 		if (to == Color.clear)

@@ -68,8 +68,9 @@ public class HintButtonController : MonoBehaviour
         if (needShow)
         {
             tutorial.ShowHintTip();
-            // The tip is cancelled after 5 seconds even while the button stays visible.
-            StartCoroutine(HideHint(tutorial));
+            // The tip is cancelled after 5 seconds even while the button stays visible. The tutorial
+            // runs the wait, since CheckRewardAds may have deactivated this object.
+            tutorial.StartCoroutine(HideHint(tutorial));
         }
         else if (!needShow)
         {

@@ -84,7 +84,7 @@ public class ParkInfo : ScriptableObject
         {
             
             if(Levels[i].IsInGameEditorLevel) {
-                value += Levels[i].CreatedInfo.Nodes.Length / 10;
+                value += Levels[i].CreatedInfo.Nodes.Length / 10f;
             }
             else
             {
