@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -39,8 +40,11 @@ public class ApplicationNameXMLParser
 	public static string GetPathOnAplicationNAmeXML(SystemLanguage lang)
 	{
 		string currentLang= string.Empty;
+		// The folder takes the language's ISO code (German is "de"); a language with no culture of
+		// that name keeps the first two letters of its name.
+		CultureInfo culture = CultureInfo.GetCultures (CultureTypes.NeutralCultures).FirstOrDefault (c => c.EnglishName == lang.ToString ());
 		if(lang != SystemLanguage.English)
-		currentLang = "-"+lang.ToString ().Substring (0, 2).ToLower ();
+		currentLang = "-"+(culture != null ? culture.TwoLetterISOLanguageName : lang.ToString ().Substring (0, 2).ToLower ());
 
 		string path = string.Format (stringsPath, currentLang);
 		path = System.IO.Path.Combine (Application.dataPath, path);		
@@ -59,6 +63,8 @@ public class ApplicationNameXMLParser
 	public static XmlDocument GetApplicationNameOnXml(SystemLanguage lang )
 	{
       string path = GetPathOnAplicationNAmeXML(lang);
+      if (path == null)
+        return null;
       XmlDocument doc = new XmlDocument();
       doc.XmlResolver = null;
       doc.Load(path);
@@ -73,6 +79,8 @@ public class ApplicationNameXMLParser
 	public static XmlNode GetApp_nameNode(SystemLanguage lang )
 	{
 		XmlDocument doc = GetApplicationNameOnXml (lang);
+		if (doc == null)
+			return null;
 			
 		XmlElement root = doc.DocumentElement;     
 		

@@ -160,7 +160,7 @@ public class CameraZoom : MonoBehaviour
 
 			// One-second DOTween move; a new tween starts on every frame the camera stays too
 			// close.
-			transform.DOLocalMoveZ(transform.InverseTransformPoint(ParentMovePosition).z, 1);
+			transform.DOLocalMoveZ(transform.parent.InverseTransformPoint(ParentMovePosition).z, 1);
 		}
 		else
 		{

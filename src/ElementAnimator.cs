@@ -148,14 +148,10 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 			DetectIfScreenOnCanvas();
 		}
 		_active = false;
-		// The show coroutine is stopped only when both styles drive the same property. With
-		// differing styles it keeps running, so an interrupted show may still call OnShow after
-		// hiding.
-		if (ShowType == HideType || 
-		    (IsMoveType(ShowType) && IsMoveType(HideType)) ) {
-			if (_showCoroutine != null) {
-				StopCoroutine (_showCoroutine);
-			}
+		// The show coroutine is always stopped, so an interrupted show cannot finish and show the
+		// element again after hiding.
+		if (_showCoroutine != null) {
+			StopCoroutine (_showCoroutine);
 		}
 		if (_hideCoroutine != null) {
 			StopCoroutine (_hideCoroutine);
@@ -301,9 +297,9 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				} else {
 					Vector2 cRectPos = canvasRectTransform.sizeDelta;
 					// Example: a canvas height of 1920, a rect height of 400, scale 1 and pivot
-					// 0.5 give y = (1920 + 400) * 1 * 0.5 = 1160 world units.
-					result.y = (cRectPos.y + myTransform.rect.height)* 
-						canvasRectTransform.localScale.y * myTransform.pivot.y;
+					// 0.5 give y = (1920 + 400 * 0.5) * 1 = 2120 world units.
+					result.y = (cRectPos.y + myTransform.rect.height * myTransform.pivot.y)* 
+						canvasRectTransform.localScale.y;
 				}
 				break;
 			case HideSideType.MoveBottom:
@@ -329,8 +325,8 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 					result.x = Camera.main.pixelWidth * 1.2f + myTransform.sizeDelta.x;
 				} else {
 					Vector2 cRectPos = canvasRectTransform.sizeDelta;
-					result.x = (cRectPos.x + myTransform.rect.width)* 
-						canvasRectTransform.localScale.x * myTransform.pivot.x;
+					result.x = (cRectPos.x + myTransform.rect.width * myTransform.pivot.x)* 
+						canvasRectTransform.localScale.x;
 				}
 				break;
 			case HideSideType.Alpha:
@@ -444,11 +440,11 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 	
 	IEnumerator MoveCoroutine(Vector3 position, bool show, Action onEnd = null)
 	{
-		// Time-based linear move that lasts ShowTime seconds and uses unscaled time, so it keeps
-		// running while the game is paused. Its last step snaps exactly onto the target. If the
-		// target already equals the current value, the loop is skipped.
+		// Time-based linear move that lasts ShowTime seconds (HideTime when hiding) and uses
+		// unscaled time, so it keeps running while the game is paused. Its last step snaps exactly
+		// onto the target. If the target already equals the current value, the loop is skipped.
 		float positionDirection = (position - _screenMovingTransfrom.position).magnitude;
-		Vector3 positionStep = (position - _screenMovingTransfrom.position) / ShowTime;
+		Vector3 positionStep = (position - _screenMovingTransfrom.position) / (show ? ShowTime : HideTime);
 		Vector3 stepSpeed = Vector3.zero;
 		while (positionDirection > 0) {
 			stepSpeed = positionStep * Time.unscaledDeltaTime;
@@ -495,8 +491,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 	}
 	IEnumerator AlphaCoroutine(float alpha, bool show, Action onEnd = null){
 		float distanceToGo = Mathf.Abs (alpha - _canvasGroup.alpha);
-		// Both the show and the hide use ShowTime, and HideTime is never read.
-		float alphaStep = (alpha - _canvasGroup.alpha) / ShowTime;
+		float alphaStep = (alpha - _canvasGroup.alpha) / (show ? ShowTime : HideTime);
 		float stepSpeed;
 		
 		while (distanceToGo > 0) {
@@ -537,7 +532,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 	
 	IEnumerator ScaleCoroutine(Vector3 scale, bool show, Action onEnd = null){
 		float scaleDirection = (scale - _screenMovingTransfrom.localScale).magnitude;
-		Vector3 scaleStep = (scale - _screenMovingTransfrom.localScale) / ShowTime;
+		Vector3 scaleStep = (scale - _screenMovingTransfrom.localScale) / (show ? ShowTime : HideTime);
 		Vector3 stepSpeed = Vector3.zero;
 		while (scaleDirection > 0) {
 			stepSpeed = scaleStep * Time.unscaledDeltaTime;

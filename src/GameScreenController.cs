@@ -45,7 +45,7 @@ public class GameScreenController : AbstractScreen
 
 
     /// <summary>
-    /// Analytics reads levelInfo and levelController, so this assumes Show ran and found a level
+    /// Analytics reads levelInfo and levelController, so it is logged only when Show found a level
     /// controller.
     /// </summary>
     protected override void Hide()
@@ -53,7 +53,10 @@ public class GameScreenController : AbstractScreen
         base.Hide();
         SoundController.Stop("trolley");
         SoundController.Stop("fireworks");
-        GameAnalytics.Log("level_exit", "id", levelInfo.name, "stars", levelInfo.GetSaveInfo().StarsCount, "time", levelController.LevelStartTime);
+        if (!object.ReferenceEquals(levelController, null))
+        {
+            GameAnalytics.Log("level_exit", "id", levelInfo.name, "stars", levelInfo.GetSaveInfo().StarsCount, "time", levelController.LevelStartTime);
+        }
 
         DordevelLocator.getPlugin().ShowBanner();
     }
@@ -174,6 +177,7 @@ public class GameScreenController : AbstractScreen
         nodesButton.Init(levelInfo, OnNodeClick, true);
         undoButton.SetActive(levelInfo.ShowUndoButton);
         destroyButton.gameObject.SetActive(false);
+        destroyButton.interactable = true;
     }
     public void ResetHintsButtons()
     {

@@ -261,19 +261,6 @@ public class LevelController : MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < levelInfo.Nodes.Length; i++)
-        {
-            if (node.IsSameType(levelInfo.Nodes[i].Node))
-            {
-                if (levelInfo.Nodes[i].UsedCount >= levelInfo.Nodes[i].Count)
-                {
-                    return;
-                }
-                levelInfo.Nodes[i].UsedCount++;
-                break;
-            }
-        }
-
         Transform beginTransform;
         if (nodes.Count > 0)
         {
@@ -290,6 +277,19 @@ public class LevelController : MonoBehaviour
         else
         {
             beginTransform = StartNode.End;
+        }
+
+        for (int i = 0; i < levelInfo.Nodes.Length; i++)
+        {
+            if (node.IsSameType(levelInfo.Nodes[i].Node))
+            {
+                if (levelInfo.Nodes[i].UsedCount >= levelInfo.Nodes[i].Count)
+                {
+                    return;
+                }
+                levelInfo.Nodes[i].UsedCount++;
+                break;
+            }
         }
 
         RollercoasterNode newNode = Instantiate(node.gameObject).GetComponent<RollercoasterNode>();

@@ -46,7 +46,7 @@ public static class LevelHintController
         int lastIndex = 0;
         foreach (var node in nodes)
         {
-            if (string.Equals(levelInfo.CorrectWay[lastIndex], node.Id))
+            if (string.Equals(levelInfo.CorrectWay[lastIndex].Split(new char[] { '|' })[0], node.Id))
             {
                 nodeToConnect = node;
                 lastIndex++;

@@ -51,9 +51,11 @@ public class NotificationsController : MonoBehaviour
         }
     }
 
+    // Only the park notification is cancelled on return; it is scheduled again at the next pause,
+    // while the free hint one is sent only at the first launch and must stay.
     void CancelAll()
     {
-        LocalNotification.CancelAllNotifications();
+        LocalNotification.CancelNotification((int)NotificationId.HaveCoinsToUnlockPark2);
     }
 
     void Schedule()

@@ -138,6 +138,8 @@ public class RollercoasterNode : MonoBehaviour, IRollercoasterNode
 
     public Quaternion GetRotationAt(float offset)
     {
+        float length = Length;
+
         if (WaypointsParent != null && WaypointsParent.childCount > 0)
         {
             float prevLen = 0f;
@@ -154,7 +156,7 @@ public class RollercoasterNode : MonoBehaviour, IRollercoasterNode
                 prevLen += childLength;
             }
         }
-        return Quaternion.Slerp(Begin.rotation, End.rotation, offset / Length);
+        return Quaternion.Slerp(Begin.rotation, End.rotation, offset / length);
     }
 
     public void SetNextNode(RollercoasterNode node)

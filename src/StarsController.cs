@@ -17,6 +17,7 @@ public class StarsController : MonoBehaviour
         foreach (var star in Stars)
         {
             star.gameObject.SetActive(true);
+            star.sprite = NoStar;
         }
 
         if (count == 0)

@@ -74,6 +74,10 @@ public class TextCounterView : MonoBehaviour
 
     public long GetValue()
     {
-        return long.Parse(_text.text);
+        InitText();
+        // Non-numeric text reads as 0, as in UpdateValue.
+        long value = 0;
+        long.TryParse(_text.text, out value);
+        return value;
     }
 }

@@ -28,9 +28,9 @@ public static class LocalNotification
         Debug.Log("Notification " + id + " in " + delay + " s: " + title + " - " + message);
     }
 
-    public static void CancelAllNotifications()
+    public static void CancelNotification(int id)
     {
-        scheduled.Clear();
-        Debug.Log("Notifications cancelled");
+        scheduled.RemoveAll(n => n.Id == id);
+        Debug.Log("Notification " + id + " cancelled");
     }
 }

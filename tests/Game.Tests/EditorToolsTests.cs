@@ -33,9 +33,11 @@ public class EditorToolsTests : GameTest, IDisposable
     {
         WriteStrings("values", "Rollercoaster");
         WriteStrings("values-ru", "Горки");
+        WriteStrings("values-de", "Achterbahn");
 
         Assert.Equal("Rollercoaster", ApplicationNameXMLParser.GetNameToField(SystemLanguage.English));
         Assert.Equal("Горки", ApplicationNameXMLParser.GetNameToField(SystemLanguage.Russian));
+        Assert.Equal("Achterbahn", ApplicationNameXMLParser.GetNameToField(SystemLanguage.German));
 
         ApplicationNameXMLParser.SetNameToXml(SystemLanguage.English, "Coaster Park");
         Assert.Equal("Coaster Park", ApplicationNameXMLParser.GetNameToField(SystemLanguage.English));
@@ -47,6 +49,7 @@ public class EditorToolsTests : GameTest, IDisposable
     {
         Assert.Null(ApplicationNameXMLParser.GetPathOnAplicationNAmeXML(SystemLanguage.German));
         Assert.Contains("File NotFound", Log);
+        Assert.Equal(string.Empty, ApplicationNameXMLParser.GetNameToField(SystemLanguage.German));
     }
 
     [Fact]

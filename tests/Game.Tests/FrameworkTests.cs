@@ -126,6 +126,41 @@ public class FrameworkTests : GameTest
         Assert.Equal(Vector3.one, popup.localScale);
     }
 
+    private static ElementAnimator Panel(ElementAnimator.HideSideType show, ElementAnimator.HideSideType hide)
+    {
+        var animator = Build.Ui("Panel", Build.Canvas("Canvas")).AddComponent<ElementAnimator>();
+        animator.ShowType = show;
+        animator.HideType = hide;
+        return animator;
+    }
+
+    [Fact]
+    public void MoveTopAndMoveRightHideTheElementPastTheCanvasEdge()
+    {
+        var top = Panel(ElementAnimator.HideSideType.MoveTop, ElementAnimator.HideSideType.MoveTop);
+        var right = Panel(ElementAnimator.HideSideType.MoveRight, ElementAnimator.HideSideType.MoveRight);
+        top.InstantHide();
+        right.InstantHide();
+
+        float bottomEdge = top.transform.position.y - top.GetComponent<RectTransform>().rect.height / 2;
+        float leftEdge = right.transform.position.x - right.GetComponent<RectTransform>().rect.width / 2;
+        Assert.True(bottomEdge >= 1080, "bottom edge at " + bottomEdge);
+        Assert.True(leftEdge >= 1920, "left edge at " + leftEdge);
+    }
+
+    [Fact]
+    public void HideDuringAShowOfAnotherStyleLeavesTheElementHidden()
+    {
+        var panel = Panel(ElementAnimator.HideSideType.Scale, ElementAnimator.HideSideType.Alpha);
+        panel.InstantHide();
+        panel.Show();
+        Do("wait 0.2");
+        panel.Hide();
+        Do("wait 1");
+
+        Assert.False(panel.gameObject.activeSelf);
+    }
+
     [Fact]
     public void AdTestScreenRunsEachAdAndReturnsFromTheSecondScene()
     {

@@ -136,6 +136,21 @@ public class LevelTests : GameTest
         Assert.Equal("干的好！", TextAt(Message));
     }
 
+    [Fact]
+    public void HintAfterAPregeneratedBlockStartsAtTheEndOfTheTrack()
+    {
+        Complete("Level1_1", 3);
+        var level = Game.Assets.Parks[0].Levels[1];
+        level.CorrectWay = new[] { "straight", "right|1", "straight", "left" };
+        level.Blocks = new[] { new LevelInfo.BlockInfo { StartPos = new Vector3(0, 0, 8), Nodes = new[] { Game.Assets.Right } } };
+        OpenLevel(2);
+        Lay(Straight, Straight);
+        Assert.Equal(3, Level.Nodes.Count);
+
+        Do("tap " + UI + "Hints/Button");
+        Assert.Equal(1, HintPieces());
+    }
+
     private static int HintPieces()
     {
         return Object.FindObjectsOfType<RollercoasterNode>().Count(n => n.name.EndsWith("(Clone)")) - Level.Nodes.Count;
@@ -192,6 +207,21 @@ public class LevelTests : GameTest
         Do("tap " + UI + "Camera", "wait 2");
         Assert.False(rideCamera.IsCameraEnabled());
         Assert.True(rig.IsEnabled);
+    }
+
+    [Fact]
+    public void CameraTooCloseToSomethingAheadKeepsItsDistanceFromTheRig()
+    {
+        OpenLevel(1);
+        Do("wait 4");
+        var zoom = Object.FindObjectOfType<CameraZoom>();
+        // A unit box whose near face is 0.05 ahead of the camera.
+        var wall = new GameObject("Wall");
+        wall.transform.position = zoom.transform.position + zoom.transform.forward * 0.66f;
+        wall.AddComponent<BoxCollider>();
+        Do("wait 0.25");
+
+        Assert.InRange(zoom.transform.localPosition.z, -16f, -14f);
     }
 
     [Fact]

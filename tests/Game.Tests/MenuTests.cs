@@ -215,6 +215,8 @@ public class MenuTests : GameTest
     {
         Start();
         Assert.Equal(new[] { (1, 86400L, "免费提示") }, LocalNotification.Scheduled.Select(n => (n.Id, n.Delay, n.Title)));
+        Do("pause", "resume");
+        Assert.Equal(new[] { (1, 86400L, "免费提示") }, LocalNotification.Scheduled.Select(n => (n.Id, n.Delay, n.Title)));
         Do("quit");
         Restart();
         Complete("Level1_1", 2);
