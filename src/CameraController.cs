@@ -133,12 +133,11 @@ public class CameraController : MonoBehaviour
         if (transforms.Length == 1 && gameScreenController.IsFinished())
         {
             Debug.Log("I AM HEERE");
-            Vector3 head = gameScreenController.GetTroleleyHeadPoition();
-            this.transform.position = head;
+            this.transform.position = gameScreenController.GetTrolleyHeadPosition();
         }
     }
 
-    public Tween MoveTo(Camera target, TweenCallback OnComleteCallback = null)
+    public Tween MoveTo(Camera target, TweenCallback onCompleteCallback = null)
     {
         gameScreenController.SetCameraButton(false);
         lastTarget = targetTransform;
@@ -159,8 +158,8 @@ public class CameraController : MonoBehaviour
         sequence.Join(camera.DOFieldOfView(target.fieldOfView, 1f));
         sequence.OnComplete(() =>
         {
-            if (OnComleteCallback != null)
-                StartCoroutine(InvokeDelayCallback(OnComleteCallback, .45f));
+            if (onCompleteCallback != null)
+                StartCoroutine(InvokeDelayCallback(onCompleteCallback, .45f));
         });
         return sequence.Play<Sequence>();
     }
@@ -168,12 +167,12 @@ public class CameraController : MonoBehaviour
     /// <summary>
     /// The camera button is re-enabled and the object deactivated only when a callback was given.
     /// </summary>
-    IEnumerator InvokeDelayCallback(TweenCallback onComleteCallback, float Seconds)
+    IEnumerator InvokeDelayCallback(TweenCallback onCompleteCallback, float seconds)
     {
-        yield return new WaitForSeconds(Seconds);
-        if (onComleteCallback != null)
+        yield return new WaitForSeconds(seconds);
+        if (onCompleteCallback != null)
         {
-            onComleteCallback.Invoke();
+            onCompleteCallback.Invoke();
             gameScreenController.SetCameraButton(true);
             SetEnabled(false);
         }

@@ -119,7 +119,7 @@ public class GameScreenController : AbstractScreen
     /// <summary>
     /// trolley is only set by ConnectWithGameObjects, so this and IsFinished need that call first.
     /// </summary>
-    public Vector3 GetTroleleyHeadPoition()
+    public Vector3 GetTrolleyHeadPosition()
     {
         return trolley.Head.position;
     }
@@ -451,17 +451,17 @@ public class GameScreenController : AbstractScreen
     }
 
     /// <summary>
-    /// OnTogleCamera's result decides the look: highlighted when true, otherwise normal if
+    /// OnToggleCamera's result decides the look: highlighted when true, otherwise normal if
     /// connected or dimmed if not.
     /// </summary>
     public void OnToggleCameraClick()
     {
-        var TurnCameraOffLogic = levelController.OnTogleCamera();
-        var IsLevelConnected = levelController.IsLevelConnected;
+        var isTrolleyCameraOn = levelController.OnToggleCamera();
+        var isLevelConnected = levelController.IsLevelConnected;
 
         var buttonModificator = 
-            TurnCameraOffLogic ? new Action<Image>(SetButtonHighlighted) 
-                : (IsLevelConnected ? new Action<Image>(SetButtonNormal) : new Action<Image>(SetButtonHiding));
+            isTrolleyCameraOn ? new Action<Image>(SetButtonHighlighted) 
+                : (isLevelConnected ? new Action<Image>(SetButtonNormal) : new Action<Image>(SetButtonHiding));
 
         buttonModificator(cameraButton);
 

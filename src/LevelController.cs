@@ -452,7 +452,7 @@ public class LevelController : MonoBehaviour
     /// The trolley camera is kept off until the main camera's move finishes, so the two are never
     /// shown at once.
     /// </summary>
-    public bool OnTogleCamera()
+    public bool OnToggleCamera()
     {
         FPSCameraMode = !FPSCameraMode;
         var trolleyCamera = trolley.Camera;
