@@ -19,7 +19,7 @@ public class ApplicationNameXMLParser
 
 	public static string GetNameToField(SystemLanguage lang)
 	{  
-		XmlNode node = GetApp_nameNode(lang);
+		XmlNode node = GetAppNameNode(lang);
 		if (node != null) 
 		{
 			return node.InnerText;
@@ -29,15 +29,15 @@ public class ApplicationNameXMLParser
 
 	public static void SetNameToXml(SystemLanguage lang ,string NameValue)
 	{
-		XmlNode node = GetApp_nameNode(lang);
+		XmlNode node = GetAppNameNode(lang);
 		if (node != null) 
 		{
 			node.InnerText = NameValue;
-			node.OwnerDocument.Save(GetPathOnAplicationNAmeXML(lang));
+			node.OwnerDocument.Save(GetPathOnApplicationNameXML(lang));
 		}
 	}
 
-	public static string GetPathOnAplicationNAmeXML(SystemLanguage lang)
+	public static string GetPathOnApplicationNameXML(SystemLanguage lang)
 	{
 		string currentLang= string.Empty;
 		// The folder takes the language's ISO code (German is "de"); a language with no culture of
@@ -62,7 +62,7 @@ public class ApplicationNameXMLParser
 
 	public static XmlDocument GetApplicationNameOnXml(SystemLanguage lang )
 	{
-      string path = GetPathOnAplicationNAmeXML(lang);
+      string path = GetPathOnApplicationNameXML(lang);
       if (path == null)
         return null;
       XmlDocument doc = new XmlDocument();
@@ -76,7 +76,7 @@ public class ApplicationNameXMLParser
 	/// </summary>
 	/// <param name="lang">Language of the strings file</param>
 	/// <returns>node contatins text app_name</returns>
-	public static XmlNode GetApp_nameNode(SystemLanguage lang )
+	public static XmlNode GetAppNameNode(SystemLanguage lang )
 	{
 		XmlDocument doc = GetApplicationNameOnXml (lang);
 		if (doc == null)
@@ -85,20 +85,20 @@ public class ApplicationNameXMLParser
 		XmlElement root = doc.DocumentElement;     
 		
 		XmlNodeList resourceBlock = root.GetElementsByTagName ("string");
-		XmlNode node = FindNodeWithPairAtributeNameValue (resourceBlock, "name", "app_name");
+		XmlNode node = FindNodeWithPairAttributeNameValue (resourceBlock, "name", "app_name");
 		return node;
 	}	  
 
-	public static XmlNode FindNodeWithPairAtributeNameValue(XmlNodeList NodeCollection, string AttributeName, string AttributesValue)
+	public static XmlNode FindNodeWithPairAttributeNameValue(XmlNodeList NodeCollection, string AttributeName, string AttributesValue)
 	{
 		foreach (XmlNode node in NodeCollection) 
 		{
 			if(node.Attributes.Count == 0)
 			   return null;
 
-			IEnumerable<XmlAttribute> xmlAtributs = node.Attributes.Cast<XmlAttribute>();
+			IEnumerable<XmlAttribute> xmlAttributes = node.Attributes.Cast<XmlAttribute>();
 
-			if (xmlAtributs.FirstOrDefault (a => a.Name == AttributeName && a.Value == AttributesValue) != null) 
+			if (xmlAttributes.FirstOrDefault (a => a.Name == AttributeName && a.Value == AttributesValue) != null) 
 			{
 				return node;				
 			}			

@@ -47,7 +47,7 @@ public class EditorToolsTests : GameTest, IDisposable
     [Fact]
     public void MissingStringsFileLogsAnErrorAndHasNoPath()
     {
-        Assert.Null(ApplicationNameXMLParser.GetPathOnAplicationNAmeXML(SystemLanguage.German));
+        Assert.Null(ApplicationNameXMLParser.GetPathOnApplicationNameXML(SystemLanguage.German));
         Assert.Contains("File NotFound", Log);
         Assert.Equal(string.Empty, ApplicationNameXMLParser.GetNameToField(SystemLanguage.German));
     }
