@@ -27,7 +27,7 @@ public class NotificationsController : MonoBehaviour
     }
 
     public void SendAboutNewFreeHint(){
-        LocalNotification.SendNotification((int)NotificationId.GetFreeHint, (long)TimeForFreeHint,
+        LocalNotification.SendNotification((int)NotificationId.GetFreeHint, TimeForFreeHint,
                                                    Localizator.localized("notification_free_hint_title"),
                                                    Localizator.localized("notification_free_hint_text"),
                                                    LocalNotification.AndroidSmallIcon.Info, notificationIcon, true, false);
@@ -37,14 +37,14 @@ public class NotificationsController : MonoBehaviour
     {
         if (hasFocus)
         {
-            CancelAll();
+            CancelParkNotification();
         }
     }
 
     void OnApplicationPause(bool pauseStatus)
     {
         if (!pauseStatus){
-            CancelAll();
+            CancelParkNotification();
         }
         else{
             Schedule();
@@ -53,23 +53,23 @@ public class NotificationsController : MonoBehaviour
 
     // Only the park notification is cancelled on return; it is scheduled again at the next pause,
     // while the free hint one is sent only at the first launch and must stay.
-    void CancelAll()
+    void CancelParkNotification()
     {
         LocalNotification.CancelNotification((int)NotificationId.HaveCoinsToUnlockPark2);
     }
 
     void Schedule()
     {
-        var timeToEnoughtMoney = GetTimeToEnoughtMoney();
-        if (timeToEnoughtMoney > 0){
-            LocalNotification.SendNotification((int)NotificationId.HaveCoinsToUnlockPark2, timeToEnoughtMoney,
+        var timeToEnoughMoney = GetTimeToEnoughMoney();
+        if (timeToEnoughMoney > 0){
+            LocalNotification.SendNotification((int)NotificationId.HaveCoinsToUnlockPark2, timeToEnoughMoney,
                                                Localizator.localized("notification_park_money_title"),
                                                Localizator.localized("notification_park_money_text"),
                                                LocalNotification.AndroidSmallIcon.Info, notificationIcon, true, false);
         }
     }
 
-    long GetTimeToEnoughtMoney(){
+    long GetTimeToEnoughMoney(){
         var parks = ServiceLocator.Instance.ResourceLoader.GetParksCollection();
         float speed = 0;
         for (int i = 0; i < parks.Length; i++){
@@ -83,11 +83,9 @@ public class NotificationsController : MonoBehaviour
                 if (parks[i].OpenAfterLevel != null && !parks[i].OpenAfterLevel.GetSaveInfo().IsCompleted)
                     continue;
 
-                var playerCoins = PlayerData.Coins;
-                var needToAddCoins =  parks[i].Price - playerCoins;
+                var needToAddCoins =  parks[i].Price - PlayerData.Coins;
                 if (needToAddCoins > 0){
-                    var timeToAddCoins = Mathf.RoundToInt(needToAddCoins / speed);
-                    return timeToAddCoins;
+                    return Mathf.RoundToInt(needToAddCoins / speed);
                 }
                 break;
             }
