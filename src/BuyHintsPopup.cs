@@ -23,14 +23,14 @@ public class BuyHintsPopup : MonoBehaviour
         this.parkInfo = parkInfo;
         var allProducts = Purchaser.Instance.GetPurchasesInfo().ToList();
 
-        IntiPrice(allProducts, Hints10, "hints10");
-        IntiPrice(allProducts, Hints20, "hints20");
-        IntiPrice(allProducts, Hints30, "hints30");
-        IntiPrice(allProducts, HintsInfinity, "hintsinfinity");
+        InitPrice(allProducts, Hints10, "hints10");
+        InitPrice(allProducts, Hints20, "hints20");
+        InitPrice(allProducts, Hints30, "hints30");
+        InitPrice(allProducts, HintsInfinity, "hintsinfinity");
 
     }
 
-    private static void IntiPrice(List<PurchaseInfo> purchases, Text text, string productID)
+    private static void InitPrice(List<PurchaseInfo> purchases, Text text, string productID)
     {
     }
 
@@ -67,14 +67,14 @@ public class BuyHintsPopup : MonoBehaviour
         }
     }
 
-    private void BuyHintsProduct(string prodictID) {
-        Debug.LogFormat("prodictID = {0}", prodictID);
+    private void BuyHintsProduct(string productID) {
+        Debug.LogFormat("productID = {0}", productID);
 
-        Purchaser.Instance.BuyProductWithId(prodictID);
-        OnHintsByued();
+        Purchaser.Instance.BuyProductWithId(productID);
+        OnHintsBuyed();
     }
 
-    private void OnHintsByued()
+    private void OnHintsBuyed()
     {
         if (countHints != -1)
         {

@@ -57,8 +57,8 @@ public class CoinSetter : MonoBehaviour
                 var beforeVideo = Max(0, startTime - lastTime);
                 // Example: last=100, start=110, end=140, now=150 gives before=10, in=30, after=10.
                 var inVideo = Max(0, Min(now, endTime) - Max(lastTime, startTime));
-                var contVideo = Max(0, now - Max(lastTime, endTime));
-                coins += parks[i].GetCoinsPerSeconds() * contVideo + parks[i].GetCoinsPerSeconds() * beforeVideo;
+                var afterVideo = Max(0, now - Max(lastTime, endTime));
+                coins += parks[i].GetCoinsPerSeconds() * afterVideo + parks[i].GetCoinsPerSeconds() * beforeVideo;
                 coins += parks[i].GetCoinsPerSeconds() * inVideo * Constants.DoublerForParkVideo;
             }
         }

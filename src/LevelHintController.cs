@@ -65,15 +65,15 @@ public static class LevelHintController
         {
             var parts = levelInfo.CorrectWay[i].Split(new char[] { '|' });
             var nodeId = parts[0];
-            bool pregemerated = (parts.Length > 1) && (parts[1] == "1");
+            bool pregenerated = (parts.Length > 1) && (parts[1] == "1");
             GameObject prefab = FindPrefabFor(nodeId);
             GameObject nodeObject = GameObject.Instantiate(prefab);
             var next = nodeObject.GetComponent<RollercoasterNode>();
             next.Init(nodeToConnect.End);
             hintNodes.AddLast(next);
             nodeToConnect = next;
-            nodeObject.SetActive(!pregemerated);
-            if (!pregemerated)
+            nodeObject.SetActive(!pregenerated);
+            if (!pregenerated)
                 created++;
         }
     }

@@ -21,7 +21,7 @@ public class MessageController : MonoBehaviour
     private IEnumerator FadeIn(bool fast, int starsCount = 0, bool hide = true)
     {
         WaitForSeconds wait = new WaitForSeconds(0.02f);
-        Color private_drawition_color = new Color(1f, 1f, 1f, 0f);
+        Color transparentWhite = new Color(1f, 1f, 1f, 0f);
         this.Label.color = Color.clear;
         this.Bg.fillAmount = 0;
         if (fast == false)
@@ -47,7 +47,7 @@ public class MessageController : MonoBehaviour
             // stars and fade and waits 1 s instead.
             for (float textAlpha = 1; textAlpha >= 0; textAlpha -= 0.02f)
             {
-                this.Label.color = Color.Lerp(private_drawition_color, Color.white, textAlpha);
+                this.Label.color = Color.Lerp(transparentWhite, Color.white, textAlpha);
                 yield return wait;
             }
         }

@@ -22,8 +22,8 @@ public class ParksListScreenController : AbstractScreen
 
         ServiceLocator.Instance.FaderController.FadeOut(null, .5f);
 
-        var parkCollecrion = ServiceLocator.Instance.ResourceLoader.GetParksCollection();
-        parksListView.Init(parkCollecrion);
+        var parkCollection = ServiceLocator.Instance.ResourceLoader.GetParksCollection();
+        parksListView.Init(parkCollection);
         GameAnalytics.Log("screen_parks");
         SoundController.Stop("gameMusic");
         SoundController.Play("menuMusic", true);
@@ -31,20 +31,18 @@ public class ParksListScreenController : AbstractScreen
         SpecialOfferButton.SetActive(!PlayerData.SpecialOfferIsBued);
 
         // Считаем количество монет в секунду
-        float coinsPerSec = parkCollecrion.Sum((park) =>
+        float coinsPerSec = parkCollection.Sum((park) =>
         {
             // An active doubler multiplies a park's rate by DoublerForParkVideo, e.g. 3 coins/s
             // with a rate of 2 counts as 6.
             var coins = park.GetCoinsPerSeconds();
-            var DblCoins = park.IsDoublerActivated();
-            var DblRate = Constants.DoublerForParkVideo;
-            return DblCoins ? DblRate * coins : coins;
+            return park.IsDoublerActivated() ? Constants.DoublerForParkVideo * coins : coins;
         });
 
         // Выводим количество монет в секунду
-        bool coinsText = coinsPerSec > 0;
-        coinsLabel.SetActive(coinsText);
-        if (coinsText)
+        bool showCoins = coinsPerSec > 0;
+        coinsLabel.SetActive(showCoins);
+        if (showCoins)
         {
             // Rounded for display only; 2.5 coins/s shows as 2 (round-half-to-even).
             coins.text = string.Format("{0}星币/秒", Mathf.RoundToInt(coinsPerSec));

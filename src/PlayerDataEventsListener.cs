@@ -10,12 +10,12 @@ public class PlayerDataEventsListener : MonoBehaviour
     }
 
     [SerializeField] private EventType                                  eventType;
-    private Dictionary<EventType, Action>                               EventsHandlerMrthods;
+    private Dictionary<EventType, Action>                               EventsHandlerMethods;
     private Dictionary<EventType, Action> EventsListener;
 
     private void InitDicts()
     {
-        EventsHandlerMrthods = new Dictionary<EventType, Action> ()
+        EventsHandlerMethods = new Dictionary<EventType, Action> ()
         {
             { EventType.OnSpecialOfferBuyed,   OnSpecialOfferBuyed }
         };
@@ -67,7 +67,7 @@ public class PlayerDataEventsListener : MonoBehaviour
         EventsListener[eventType].Invoke();
         // If the offer is already bought, this invocation unsubscribes immediately and disables
         // the object.
-        EventsHandlerMrthods[ eventType ].Invoke ();
+        EventsHandlerMethods[ eventType ].Invoke ();
     }
 
     private void OnDisable ()

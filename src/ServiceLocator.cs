@@ -24,8 +24,8 @@ public class ServiceLocator : MonoBehaviour
 			instance = FindObjectOfType(typeof(T)) as T;
 			if (instance == null)
 			{
-				var prefab = new GameObject(typeof(T).ToString());
-				instance   = prefab.AddComponent<T>();
+				var holder = new GameObject(typeof(T).ToString());
+				instance   = holder.AddComponent<T>();
 			}
 			
 			if (instance != null) DontDestroyOnLoad(instance);

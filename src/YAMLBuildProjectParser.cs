@@ -44,9 +44,9 @@ public class YAMLBuildProjectParser
 		
 		// Throws if the file has no top-level "variables" mapping; the nested mapping deserializes
 		// as object-keyed, which is why the cast uses object keys.
-		Dictionary <object, object> var = (Dictionary<object, object>)d["variables"];
-		var["BUNDLE_ID"] = BUNDLE_ID;
-		d["variables"]   = var;
+		Dictionary <object, object> variables = (Dictionary<object, object>)d["variables"];
+		variables["BUNDLE_ID"] = BUNDLE_ID;
+		d["variables"]   = variables;
 		
 		var       builder         = new StringBuilder();
 		var       writer          = new StringWriter(builder);
