@@ -51,7 +51,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 
 	//used for moving screen contents
 	//in case when using something like Screen then SubScreen, if you want to move it seperatly
-	private Transform _screenMovingTransfrom;
+	private Transform _screenMovingTransform;
 	private bool _showNextAfterAnimation = false;
 
 
@@ -191,7 +191,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				_hideCoroutine = StartCoroutine (MoveCoroutine (_hidePosition, false, delegate() {
 					if (!ShowFromHide) {
 						//so it will start from beginning
-						_screenMovingTransfrom.position = _startPosition;
+						_screenMovingTransform.position = _startPosition;
 					}
 					InstantHide ();
 					if (OnHide != null) {
@@ -256,9 +256,9 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 			// Layout must be rebuilt before InitAnimations reads the resting position of the new
 			// child.
 			Canvas.ForceUpdateCanvases ();
-			_screenMovingTransfrom = mvRT;
+			_screenMovingTransform = mvRT;
 		} else {
-			_screenMovingTransfrom = transform;
+			_screenMovingTransform = transform;
 		}
 		InitAnimations ();
 		_initialized = true;
@@ -269,21 +269,21 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 	/// the element is at its resting layout.
 	/// </summary>
 	private void InitAnimations(){
-		_showPosition = _screenMovingTransfrom.position;
+		_showPosition = _screenMovingTransform.position;
 		_hidePosition = _showPosition;
 		_startPosition = _showPosition;
-		_showSize = _screenMovingTransfrom.localScale;
+		_showSize = _screenMovingTransform.localScale;
 		
-		CanvasScaler canvasScaler = _screenMovingTransfrom.GetComponentInParent<CanvasScaler > ();
-		RectTransform myTransfrom = null;
+		CanvasScaler canvasScaler = _screenMovingTransform.GetComponentInParent<CanvasScaler > ();
+		RectTransform canvasTransform = null;
 		if (canvasScaler != null) {
-			myTransfrom = canvasScaler.GetComponent<RectTransform>();
+			canvasTransform = canvasScaler.GetComponent<RectTransform>();
 		}
 		RectTransform movingTransform = GetComponent<RectTransform>();
 		
 		//set to off screen position
-		_hidePosition = PositionByHideSide (myTransfrom, movingTransform, _hidePosition, HideType);
-		_startPosition = PositionByHideSide (myTransfrom, movingTransform, _startPosition, ShowType);
+		_hidePosition = PositionByHideSide (canvasTransform, movingTransform, _hidePosition, HideType);
+		_startPosition = PositionByHideSide (canvasTransform, movingTransform, _startPosition, ShowType);
 	}
 	
 	private Vector3 PositionByHideSide(RectTransform canvasRectTransform, RectTransform myTransform, Vector3 showPosition, HideSideType type){
@@ -306,8 +306,8 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				if (canvasRectTransform == null) {
 					result.y = -Camera.main.pixelHeight * 1.2f  - myTransform.sizeDelta.y;
 				} else {
-					Rect cRectPos = myTransform.rect;
-					result.y = -cRectPos.height * 
+					Rect rect = myTransform.rect;
+					result.y = -rect.height * 
 						canvasRectTransform.localScale.y * (1f - myTransform.pivot.y);
 				}
 				break;
@@ -315,8 +315,8 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				if (canvasRectTransform == null) {
 					result.x = -Camera.main.pixelWidth * 1.2f  - myTransform.sizeDelta.x;
 				} else {
-					Rect cRectPos = myTransform.rect;
-					result.x = -cRectPos.width * 
+					Rect rect = myTransform.rect;
+					result.x = -rect.width * 
 						canvasRectTransform.localScale.x * (1f - myTransform.pivot.x);
 				}
 				break;
@@ -368,10 +368,10 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				_canvasGroup.alpha = _startAlpha;
 				break;
 			case HideSideType.Scale:
-				_screenMovingTransfrom.localScale = _showSize;
+				_screenMovingTransform.localScale = _showSize;
 				break;
 			default:
-				_screenMovingTransfrom.position = _showPosition;
+				_screenMovingTransform.position = _showPosition;
 				break;
 		}
 		if (ShowType != HideType && 
@@ -381,10 +381,10 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 					_canvasGroup.alpha = _startAlpha;
 					break;
 				case HideSideType.Scale:
-					_screenMovingTransfrom.localScale = _showSize;
+					_screenMovingTransform.localScale = _showSize;
 					break;
 				default:
-					_screenMovingTransfrom.position = _showPosition;
+					_screenMovingTransform.position = _showPosition;
 					break;
 			}
 		}
@@ -410,10 +410,10 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				_canvasGroup.alpha = 0f;
 				break;
 			case HideSideType.Scale:
-				_screenMovingTransfrom.localScale = Vector3.zero;
+				_screenMovingTransform.localScale = Vector3.zero;
 				break;
 			default:
-				_screenMovingTransfrom.position = _startPosition;
+				_screenMovingTransform.position = _startPosition;
 				break;
 		}
 		if (ShowType != HideType && 
@@ -423,10 +423,10 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 					_canvasGroup.alpha = _startAlpha;
 					break;
 				case HideSideType.Scale:
-					_screenMovingTransfrom.localScale = _showSize;
+					_screenMovingTransform.localScale = _showSize;
 					break;
 				default:
-					_screenMovingTransfrom.position = _showPosition;
+					_screenMovingTransform.position = _showPosition;
 					break;
 			}
 		}
@@ -443,16 +443,16 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 		// Time-based linear move that lasts ShowTime seconds (HideTime when hiding) and uses
 		// unscaled time, so it keeps running while the game is paused. Its last step snaps exactly
 		// onto the target. If the target already equals the current value, the loop is skipped.
-		float positionDirection = (position - _screenMovingTransfrom.position).magnitude;
-		Vector3 positionStep = (position - _screenMovingTransfrom.position) / (show ? ShowTime : HideTime);
+		float distanceToGo = (position - _screenMovingTransform.position).magnitude;
+		Vector3 positionStep = (position - _screenMovingTransform.position) / (show ? ShowTime : HideTime);
 		Vector3 stepSpeed = Vector3.zero;
-		while (positionDirection > 0) {
+		while (distanceToGo > 0) {
 			stepSpeed = positionStep * Time.unscaledDeltaTime;
-			positionDirection -= stepSpeed.magnitude;
-			if (positionDirection > 0) {
-				_screenMovingTransfrom.position += stepSpeed;
+			distanceToGo -= stepSpeed.magnitude;
+			if (distanceToGo > 0) {
+				_screenMovingTransform.position += stepSpeed;
 			} else {
-				_screenMovingTransfrom.position = position;
+				_screenMovingTransform.position = position;
 			}
 			yield return null;
 		}
@@ -472,7 +472,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				} else { //so it will stay at normal position
 					elasticMove = Vector3.zero;
 				}
-				_screenMovingTransfrom.position = position + elasticMove * 
+				_screenMovingTransform.position = position + elasticMove * 
 					Mathf.Sin (elTime * 2f * Mathf.PI);
 				yield return null;
 			}
@@ -531,16 +531,16 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 	}
 	
 	IEnumerator ScaleCoroutine(Vector3 scale, bool show, Action onEnd = null){
-		float scaleDirection = (scale - _screenMovingTransfrom.localScale).magnitude;
-		Vector3 scaleStep = (scale - _screenMovingTransfrom.localScale) / (show ? ShowTime : HideTime);
+		float distanceToGo = (scale - _screenMovingTransform.localScale).magnitude;
+		Vector3 scaleStep = (scale - _screenMovingTransform.localScale) / (show ? ShowTime : HideTime);
 		Vector3 stepSpeed = Vector3.zero;
-		while (scaleDirection > 0) {
+		while (distanceToGo > 0) {
 			stepSpeed = scaleStep * Time.unscaledDeltaTime;
-			scaleDirection -= stepSpeed.magnitude;
-			if (scaleDirection > 0) {
-				_screenMovingTransfrom.localScale += stepSpeed;
+			distanceToGo -= stepSpeed.magnitude;
+			if (distanceToGo > 0) {
+				_screenMovingTransform.localScale += stepSpeed;
 			} else {
-				_screenMovingTransfrom.localScale = scale;
+				_screenMovingTransform.localScale = scale;
 			}
 			yield return null;
 		}
@@ -559,7 +559,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator {
 				} else { //so it will stay at normal position
 					el = Vector3.zero;
 				}
-				_screenMovingTransfrom.localScale = scale + el * 
+				_screenMovingTransform.localScale = scale + el * 
 					Mathf.Sin (elTime * 2f * Mathf.PI);
 				yield return null;
 			}
