@@ -131,12 +131,10 @@ public class CameraZoom : MonoBehaviour
 		if (zoom != lastZoom)
 		{
 			lastZoom = zoom;
-			var eulerAngles = transform.localPosition;
+			var newPos = transform.localPosition;
 			// WheelSensitivity doubles as the lerp factor: at 0 the camera never moves, at 1 it
 			// jumps to -zoom; negative values extrapolate away from the target.
-			var z = Mathf.Lerp(eulerAngles.z, -zoom, WheelSensitivity);
-			var newPos = transform.localPosition;
-			newPos.z = z;
+			newPos.z = Mathf.Lerp(newPos.z, -zoom, WheelSensitivity);
 			transform.localPosition = newPos;
 		}
 
@@ -156,11 +154,10 @@ public class CameraZoom : MonoBehaviour
 			Debug.DrawLine(position, ParentTarget, Color.red);
 			
 			var newPosition = (position + Vector3.up * (Ymax - position.y));
-			var ParentMovePosition = newPosition;
 
 			// One-second DOTween move; a new tween starts on every frame the camera stays too
 			// close.
-			transform.DOLocalMoveZ(transform.parent.InverseTransformPoint(ParentMovePosition).z, 1);
+			transform.DOLocalMoveZ(transform.parent.InverseTransformPoint(newPosition).z, 1);
 		}
 		else
 		{

@@ -102,14 +102,12 @@ public class CentrifiedLabelWithIcon : MonoBehaviour
 
 	RectTransform InitRectTransform(RectTransform rt, Component component)
 	{
-		// Assigning rt changes only the local copy, so callers must store the return value.
-		RectTransform iRt = rt;
+		// rt is only a local copy, so callers must store the return value.
 		if (ReferenceEquals(rt, null))
 		{
-			iRt = component.GetComponent<RectTransform>();
-			rt = iRt;
+			rt = component.GetComponent<RectTransform>();
 		}
-		return iRt;
+		return rt;
 	}
 
 	public enum AlignmentType

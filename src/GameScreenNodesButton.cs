@@ -55,12 +55,11 @@ public class GameScreenNodesButton : MonoBehaviour
 			if (!isValidIdx)
 				break;
 			
-			var node  = levelInfo.Nodes[iCount];
-			nodeButton.Init(isValidIdx ? node : null);
+			nodeButton.Init(levelInfo.Nodes[iCount]);
 			// A copy of the index per iteration, so each listener keeps its own value.
-			int nameId = iCount;
+			int nodeIndex = iCount;
 			nodeButton.button.onClick.RemoveAllListeners();
-			nodeButton.button.onClick.AddListener(() => OnNodeClick(nameId));
+			nodeButton.button.onClick.AddListener(() => OnNodeClick(nodeIndex));
 			
 			iCount++;
 		}

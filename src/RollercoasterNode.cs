@@ -123,12 +123,8 @@ public class RollercoasterNode : MonoBehaviour, IRollercoasterNode
                 var childLength = cachedLengths[i];
                 if ( offset <= prevLen + childLength)
                 {
-                    var b = i == 0;
-
-                    var t1 = b ? Begin.position : WaypointsParent.GetChild(i - 1).position;
-                    var v3 = Vector3.Lerp(t1, WaypointsParent.GetChild(i).position, (offset - prevLen) / childLength);;
-                    
-                    return v3;
+                    var t1 = i == 0 ? Begin.position : WaypointsParent.GetChild(i - 1).position;
+                    return Vector3.Lerp(t1, WaypointsParent.GetChild(i).position, (offset - prevLen) / childLength);
                 }
                 prevLen += childLength;
             }
@@ -148,10 +144,8 @@ public class RollercoasterNode : MonoBehaviour, IRollercoasterNode
                 var childLength = cachedLengths[i];
                 if (offset <= prevLen + childLength)
                 { 
-                    var b = i == 0;
-                    var quaternion = Quaternion.Lerp(b ? Begin.rotation : WaypointsParent.GetChild(i - 1).rotation, WaypointsParent.GetChild(i).rotation,
+                    return Quaternion.Lerp(i == 0 ? Begin.rotation : WaypointsParent.GetChild(i - 1).rotation, WaypointsParent.GetChild(i).rotation,
                         (offset - prevLen) / childLength);
-                    return quaternion;
                 }
                 prevLen += childLength;
             }
@@ -242,9 +236,9 @@ public class RollercoasterNode : MonoBehaviour, IRollercoasterNode
         var position = GetPositionAt(Length * 0.5f);
 
         int layerMask = LayerMask.GetMask("Node");
-        var ray = Physics.RaycastAll(position, Vector3.down, 100, layerMask);
+        var hits = Physics.RaycastAll(position, Vector3.down, 100, layerMask);
 
-        foreach (var raycastHit in ray)
+        foreach (var raycastHit in hits)
         {
             if (raycastHit.transform != transform)
             {
